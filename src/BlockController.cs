@@ -31,7 +31,7 @@ public class BlockController : MonoBehaviour
     protected Coroutine m_nowMoveCoroutine = null;
 
 
-    public BlockController InitializeController(int id, string tag, GameObject blockObjectPrefab, Transform objectParentTarget)
+    public BlockController InitializeController(int id, string tag, GameObject blockObjectPrefab, Transform objectParentTarget = null)
     {
         m_id = id;
         m_tag = tag;

@@ -1020,9 +1020,9 @@ public class GameManager : MonoBehaviour, MonoBehaviour_Event, SceneController.I
             // 가짜 블럭 비율 체크
             breakLoop = false;
 
-            // More field blocks than map cells means the stage includes decoy blocks, which earns
-            // one hint.
-            if (GameInfo.CurrentMapData.MapInfo.Count < blockCount)
+            // More field blocks than fillable map cells (blocking cells aside) means the stage
+            // includes decoy blocks, which earns one hint.
+            if (GameInfo.CurrentMapData.MapInfo.Count(x => x.Value != (int)BlockController_Map.BlockType.Bomb) < blockCount)
             {
                 SoundManager.PlayEffectSound(SoundList.Sound_Effect_Bonus);
                 yield return null;

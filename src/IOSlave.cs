@@ -7,7 +7,7 @@ public class IOSlave : MonoBehaviour {
 		if (STM.I.Is_PRESS_BACK (this))
 		{
 			if (GlobalInputManager.BackKeyEvent != null) {
-				GlobalInputManager.BackKeyEvent ();
+				GlobalInputManager.BackKeyEvent.Invoke ();
 			}
 
 		}
@@ -18,7 +18,7 @@ public class IOSlave : MonoBehaviour {
 		// Resume fires only on a paused-to-unpaused transition, and only when AppPauseCheck is
 		// enabled.
 		if (GlobalInputManager.AppPauseCheck && GlobalInputManager.IsAppPaused && !isPaused) {
-			GlobalInputManager.AppResumeEvent ();
+			GlobalInputManager.AppResumeEvent.Invoke ();
 		}
 		// Recorded after the check so the next call compares against this state.
 		GlobalInputManager.IsAppPaused = isPaused;

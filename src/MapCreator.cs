@@ -249,7 +249,7 @@ public class MapCreator : MonoBehaviour
 				if (mapPositions.Count <= 0)
 				{
 					// Records how many blanks were actually placed when no candidate cell remains.
-					blankBlockCount = i + 1;
+					blankBlockCount = i;
 					break;
 				}
 
@@ -305,6 +305,7 @@ public class MapCreator : MonoBehaviour
 			var blockDirDic = new Dictionary<KeyValuePair<int, int>, Direction>();
 
 			fakeBlock.Add(mapPositions[mersenneRandom.Next(0, mapPositions.Count)]);
+			map[fakeBlock[0]] = -1;
 
 			loopCount = 0;
 			while (fakeBlockCount > 0)
@@ -403,7 +404,7 @@ public class MapCreator : MonoBehaviour
 				loopCount++;
 			}
 
-			// The decoy's start cell was never set to -1, but it is reset to 0 as well.
+			// Every decoy cell, the start cell included, is reset to 0.
 			for (int i = 0; i < fakeBlock.Count; i++)
 			{
 				map[fakeBlock[i]] = 0;

@@ -184,7 +184,7 @@ public sealed class SceneController : MonoBehaviour
 
     static int blockAdCount = -1;
 
-    public IEnumerator ShowAd(bool logPerfs)
+    public IEnumerator ShowAd(bool logPerfs = true)
     {
         if (logPerfs)
         {

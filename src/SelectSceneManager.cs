@@ -814,7 +814,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
     #region 업데이트
     private void Update()
     {
-        if (SelectSceneInfo.CurrentSelectType != SelectSceneInfo.SelectType.Story)
+        if (SelectSceneInfo.CurrentSelectType != SelectSceneInfo.SelectType.SelectChapterStage)
             return;
 
         if (m_nowSelectType == SelectStatusType.ChapterSelect)
@@ -823,9 +823,9 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
         }
         else if (m_nowSelectType == SelectStatusType.StageSelect)
         {
-            // The chapter id divided by ChapterCount selects the background. This is set every
-            // frame while in stage select.
-            m_mainSceneManager.m_BackGroundObject.SetBackground(SelectSceneInfo.CurrentChapterId / ChapterCount);
+            // The chapter's class (ids start at 1, ChapterCount a class) selects the background.
+            // This is set every frame while in stage select.
+            m_mainSceneManager.m_BackGroundObject.SetBackground((SelectSceneInfo.CurrentChapterId - 1) / ChapterCount);
         }
     }
 
