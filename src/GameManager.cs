@@ -135,12 +135,12 @@ public class GameManager : MonoBehaviour, MonoBehaviour_Event, SceneController.I
     Coroutine m_TimerCoroutine = null;
 
     /// <summary>
-    /// A popup counts as open when the parent has three or more children, or when its first child
+    /// A popup counts as open when the parent has two or more children, or when its first child
     /// is active. The parent must have at least one child, or GetChild(0) throws.
     /// </summary>
     bool PopupOpenState()
     {
-        if(m_PopupParent.childCount >= 3 || m_PopupParent.GetChild(0).gameObject.activeSelf)
+        if(m_PopupParent.childCount >= 2 || m_PopupParent.GetChild(0).gameObject.activeSelf)
         {
             return true;
         }

@@ -179,6 +179,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		STM.I.PopupEyecatch(m_PopupParent.transform, false, null);
 		SelectSceneInfo.CurrentChapterPageIndex = -1;
 		SelectSceneInfo.CurrentStagePageIndex = -1;
+		SelectSceneInfo.CurrentChapterId = -1;
 	}
 
 	protected void PlayBGM()
@@ -445,6 +446,9 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 			break;
 		case UI_STATE.CHECK_ATTENDANCE:
 			Show_Attendence();
+			break;
+		case UI_STATE.CALL_GACHA_DETAIL:
+			SetState(UI_STATE.READY_TOUCH);
 			break;
 		}
 		if (m_UI_SATATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))

@@ -111,3 +111,12 @@ public static class FrameworkUi
 		}
 	}
 }
+
+// Stand-in for the framework's money label: shows the gem count on its UILabel.
+public class GemCounter : MonoBehaviour
+{
+	void Update()
+	{
+		GetComponent<UILabel>().text = Net_ST.I.INVEN_GEM.ToString();
+	}
+}

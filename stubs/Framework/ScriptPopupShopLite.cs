@@ -27,6 +27,12 @@ public class ScriptPopupShopLite : MonoBehaviour
 	private GameObject m_flyTarget;
 	private bool m_isBuilt;
 
+	// A shop opened without Link_Label still lists its items.
+	private void Start()
+	{
+		Link_Label(m_flyTarget);
+	}
+
 	// target: the object bought items fly to (the gem counter).
 	public void Link_Label(GameObject target)
 	{

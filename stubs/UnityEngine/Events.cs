@@ -1,0 +1,28 @@
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent with parameterless listeners).
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        private readonly List<UnityAction> m_listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            m_listeners.Add(call);
+        }
+
+        public void RemoveAllListeners()
+        {
+            m_listeners.Clear();
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in m_listeners.ToArray())
+                call();
+        }
+    }
+}
