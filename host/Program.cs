@@ -30,14 +30,14 @@ public static class Program
         return 0;
     }
 
-    static void Frames(int count)
+    public static void Frames(int count)
     {
         for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
             EngineHost.Frame();
     }
 
     // One command; false ends the input.
-    static bool Run(string line)
+    public static bool Run(string line)
     {
         int space = line.IndexOf(' ');
         string command = space < 0 ? line : line.Substring(0, space);
