@@ -27,7 +27,7 @@ public class MersennePrimeRandom
     /// <summary>
     /// Next 32-bit value of the sequence.
     /// </summary>
-    public UInt32 NextUInt()
+    UInt32 NextUInt()
     {
         uint y;
 
