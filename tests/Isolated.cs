@@ -8,11 +8,18 @@ using System.Runtime.Loader;
 // test body runs in a fresh load of the game, the host and these tests, with an empty save folder.
 public static class Isolated
 {
-    public static void Run(Action body)
+    // Several bodies share the save folder: runs of the program with a restart between them.
+    public static void Run(params Action[] bodies)
     {
         string dir = Path.Combine(Path.GetTempPath(), "blockpuzzle-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        foreach (Action body in bodies)
+            RunFresh(body);
+    }
+
+    static void RunFresh(Action body)
+    {
         try
         {
             Assembly tests = new FreshLoad().LoadFromAssemblyName(typeof(Isolated).Assembly.GetName());

@@ -29,7 +29,7 @@ public class STD
 	public VIEW_STATE m_isView_MainAttendance;
 	public bool MAINMENU_POLICY;
 	public string PLAYING_STAGE = string.Empty;
-	public int PLAYING_RANK;
+	public int PLAYING_RANK = -1;
 	public string m_myNick = string.Empty;
 	public string m_myNewMail = string.Empty;
 }
