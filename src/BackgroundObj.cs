@@ -16,11 +16,10 @@ public class BackgroundObj : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows only the background at index. An index past the list is clamped to the nearest end.
+    /// Shows only the background at index.
     /// </summary>
     public void SetBackground(int index)
     {
-        index = ClampIndex(index);
         for (int i = 0; i < m_BackgroundList.Count; i++)
         {
             SetAlpha(i, i == index ? 1f : 0f);
@@ -32,11 +31,6 @@ public class BackgroundObj : MonoBehaviour
     /// </summary>
     public void ChangeValueBackground(int from, int to, float value)
     {
-        from = ClampIndex(from);
-        to = ClampIndex(to);
-        if (value < 0f) value = 0f;
-        if (value > 1f) value = 1f;
-
         if (from == to)
         {
             SetBackground(to);
@@ -52,15 +46,6 @@ public class BackgroundObj : MonoBehaviour
             else
                 SetAlpha(i, 0f);
         }
-    }
-
-    int ClampIndex(int index)
-    {
-        if (index < 0)
-            return 0;
-        if (index >= m_BackgroundList.Count)
-            return m_BackgroundList.Count - 1;
-        return index;
     }
 
     void SetAlpha(int index, float alpha)

@@ -75,22 +75,12 @@ public class DailyQuestItem : MonoBehaviour
         m_WaitObj.SetActive(modeObj == m_WaitObj);
         m_OpenObj.SetActive(modeObj == m_OpenObj);
 
-        UIMessageEvent messageEvent = GetComponent<UIMessageEvent>();
-        if (messageEvent != null)
-        {
-            messageEvent.enabled = clickable;
-        }
+        GetComponent<UIMessageEvent>().enabled = clickable;
     }
 
     protected void RefreshWaitTime()
     {
-        DailyQuestInfoList.DailyQuestInfo info = DailyQuestInfoList.GetInfo(m_questId);
-        if (info == null)
-        {
-            return;
-        }
-
-        TimeSpan remain = info.CanPlayTime - DateTime.Now;
+        TimeSpan remain = DailyQuestInfoList.GetInfo(m_questId).CanPlayTime - DateTime.Now;
         if (remain.TotalSeconds <= 0)
         {
             SetNormalMode(null);
