@@ -3,8 +3,7 @@ using System;
 
 /// <summary>
 /// Asks whether to buy a locked chapter for its star price. The popup builds itself under the
-/// given parent; yes and no report true and false, then the popup closes. The back key answers
-/// no.
+/// given parent; yes and no report true and false, then the popup closes.
 /// </summary>
 public class ChapterBuyPopup : MonoBehaviour
 {
@@ -40,14 +39,6 @@ public class ChapterBuyPopup : MonoBehaviour
         GameObject buttonObj = new GameObject(name);
         buttonObj.transform.SetParent(parent, false);
         buttonObj.AddComponent<UIMessageEvent>().SetFunc(param, onClick);
-    }
-
-    void Update()
-    {
-        if (STM.I.Is_PRESS_BACK(this))
-        {
-            Answer(false);
-        }
     }
 
     /// <summary>

@@ -13,11 +13,6 @@ public class NGUILabelAutoReseter : MonoBehaviour
     public void OnEnable()
     {
         UILabel label = GetComponent<UILabel>();
-        if (label == null)
-        {
-            return;
-        }
-
         if (string.IsNullOrEmpty(m_Key))
         {
             m_Key = label.text;
