@@ -65,9 +65,16 @@ public class MainSceneManager : MonoBehaviour, SceneController.ISceneHandler
         GlobalInputManager.BackKeyEvent.RemoveAllListeners();
         GlobalInputManager.BackKeyEvent.AddListener(this.OnBackKeyClicked);
 
+        GlobalInputManager.AppResumeEvent.RemoveListener(OnAppPause);
         GlobalInputManager.AppResumeEvent.AddListener(OnAppPause);
 
         STM.I.PopupEyecatch(m_PopupParent.transform);
+    }
+
+    // The resume listener is given up while the selection is off or gone; SceneInit adds it again.
+    void OnDisable()
+    {
+        GlobalInputManager.AppResumeEvent.RemoveListener(OnAppPause);
     }
 
     protected void OnBackKeyClicked()

@@ -113,7 +113,7 @@ public class MapCreator : MonoBehaviour
 		{
 			for (int i = 0; i < mapData.BlankBlockMaxCount; i++)
 			{
-				if (mersenneRandom.Next(0, 100) <= mapData.BlankBlockPercent)
+				if (mersenneRandom.Next(0, 100) < mapData.BlankBlockPercent)
 				{
 					blankBlockCount += 1;
 				}
@@ -296,7 +296,7 @@ public class MapCreator : MonoBehaviour
 		// The decoy grows from one random non-blocking cell by random flood steps over cells still
 		// 0. Each cell keeps a bitmask of directions not yet tried; the loop ends when the
 		// requested size is reached or every decoy cell is closed.
-		if (currentStageNum >= mapData.FakePieceStage && mersenneRandom.Next(0, 100) <= mapData.FakePiecePercent)
+		if (currentStageNum >= mapData.FakePieceStage && mersenneRandom.Next(0, 100) < mapData.FakePiecePercent)
 		{
 			var fakeBlockCount = mersenneRandom.Next(0, mapData.FakePieceMaxBlock) + 1;
 			fakeBlock = new List<KeyValuePair<int, int>>(fakeBlockCount);

@@ -215,17 +215,15 @@ public static class PlayerInfo
 		}
 		else
 		{
-			int chapterCount = ChapterList.GetChapterCount();
+			int chapterCount = node["ChapterInfo"].Count;
 			int calcClearCount = 0;
 
-			List<int> chapterIds = ChapterList.GetChapterIdList();
-
-			// Newer saves are matched by position, so the order of ChapterInfo has to follow
-			// GetChapterIdList, which holds no Ids.
+			// Each entry names its chapter by Id, so the order does not matter, and a chapter the
+			// save does not hold keeps the count GetClearCount gives it.
 			for (int i = 0; i < chapterCount; i++)
 			{
 				int clearCount = node["ChapterInfo"][i]["ClearCount"].AsInt;
-				SetClearCount(chapterIds[i], clearCount);
+				SetClearCount(node["ChapterInfo"][i]["Id"].AsInt, clearCount);
 				calcClearCount += (clearCount > 0 ? clearCount : 0);
 			}
 

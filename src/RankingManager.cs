@@ -194,6 +194,11 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                 _result = new Net_ST.QueueObj();
                 Net_ST.I.Call_MailGet(this, m_rewardMailId);
                 yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
+                if (_result.IsError != MSG_COMMON_ERROR.NONE)
+                {
+                    Debug.LogError("네트워크 에러 mGet : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
+                    break;
+                }
                 _result = new Net_ST.QueueObj();
                 Net_ST.I.Call_MailDel(this, m_rewardMailId);
                 yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
@@ -345,6 +350,8 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                     breakCount++;
                     if (breakCount > 10)
                     {
+                        GotoRankingPopup();
+                        tempLoadingObj.SetActive(false);
                         yield break;
                     }
                 }
@@ -371,6 +378,8 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                 breakCount++;
                 if (breakCount > 10)
                 {
+                    GotoRankingPopup();
+                    tempLoadingObj.SetActive(false);
                     yield break;
                 }
             }
@@ -397,6 +406,8 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                 breakCount++;
                 if (breakCount > 10)
                 {
+                    GotoRankingPopup();
+                    tempLoadingObj.SetActive(false);
                     yield break;
                 }
             }
@@ -443,8 +454,12 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
             Net_ST.QueueObj resQue = new Net_ST.QueueObj();
 
             Net_ST.I.Call_PrivateValAdd(this, "score_week", PlayerInfo.OfflineRankScore);
-            Net_ST.I.Call_PrivateValAdd(this, "ranking_sumScore", PlayerInfo.OfflineRankScore);
             yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, resQue, MSG_TYPE.VALUE_ADD));
+            if (resQue.IsError == MSG_COMMON_ERROR.NONE)
+            {
+                Net_ST.I.Call_PrivateValAdd(this, "ranking_sumScore", PlayerInfo.OfflineRankScore);
+                yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, resQue, MSG_TYPE.VALUE_ADD));
+            }
             if (resQue.IsError != MSG_COMMON_ERROR.NONE)
             {
                 Debug.LogError("네트워크 에러 sAD : " + resQue.m_netType + "[" + resQue.m_msg_sand + "]");

@@ -336,6 +336,10 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 	{
 		m_UI_SATATE = _satate;
 		Check_Online();
+		if (m_UI_SATATE != _satate)
+		{
+			return;
+		}
 		if (Debug.isDebugBuild)
 		{
 			STM.I.ShowToast(m_UI_SATATE.ToString(), string.Empty);
@@ -424,7 +428,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		MakeBackGroundColorLoop(m_backgroundObj);
 		if (m_rank != STD.I.PLAYING_RANK)
 		{
-			m_rank_now.text = ((m_rank = STD.I.PLAYING_RANK) + "st");
+			m_rank_now.text = (m_rank = STD.I.PLAYING_RANK) + (m_rank % 100 / 10 == 1 ? "th" : m_rank % 10 == 1 ? "st" : m_rank % 10 == 2 ? "nd" : m_rank % 10 == 3 ? "rd" : "th");
 		}
 		if (m_PopupParent.transform.childCount != 0)
 		{
@@ -631,13 +635,19 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 
 	private IEnumerator Check_Login()
 	{
-		StartCoroutine(Net_ST.I.QUICK_LOGIN(delegate(Net_Result result)
+		bool isLoginFailed = false;
+		yield return StartCoroutine(Net_ST.I.QUICK_LOGIN(delegate(Net_Result result)
 		{
 			if (!result.IsSuccess)
 			{
+				isLoginFailed = true;
 				SetState(UI_STATE.CHECK_JOIN);
 			}
 		}));
+		if (isLoginFailed)
+		{
+			yield break;
+		}
 		StartCoroutine(Net_ST.I.OFF_Load(null, delegate
 		{
 			SetState(UI_STATE.CHECK_SOCIAL);
@@ -1459,7 +1469,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 					m_rank_now.text = "3rd";
 					break;
 				default:
-					m_rank_now.text = num + "th";
+					m_rank_now.text = num + (num % 100 / 10 == 1 ? "th" : num % 10 == 1 ? "st" : num % 10 == 2 ? "nd" : num % 10 == 3 ? "rd" : "th");
 					break;
 				}
 			}

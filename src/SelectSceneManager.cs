@@ -74,7 +74,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
     private GameObject m_chapterTabPrefab;
     [SerializeField]
     private GameObject m_chapterTabLinePrefab;
-    private static int tabCount = 0;
+    private int tabCount = 0;
     #endregion
 
     #region 그 외 오브젝트들
@@ -130,6 +130,11 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
                 SetChapter_StageSelectScreen(false);
                 StartCoroutine(WaitInitAndSetCenter(m_stageGridTF.GetComponent<UICenterOnChild>(), m_stageGridTF.GetChild(SelectSceneInfo.CurrentStagePageIndex)));
                 ActiveStageSideArrowButtons();
+
+                if (initCallback != null)
+                {
+                    initCallback();
+                }
             }));
         }
         else
@@ -172,8 +177,8 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
         for (int i = 0; i < chapterCount; i++)
         {
             // A new tab is made only while tabCount is at or below the current group index.
-            // Because tabCount is static, later rebuilds (going back from stage select) do not
-            // create duplicate tabs.
+            // tabCount lives as long as this manager and its tab table, so later rebuilds (going
+            // back from stage select) do not create duplicate tabs.
             if (tabCount <= firstGridCount)
             {
                 if (firstGridCount > 0)
@@ -278,10 +283,9 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
             SelectSceneInfo.CurrentChapterPageIndex = 0;
         ActiveChapterSideArrowButtons();
 
-        // This handler is added on every rebuild, so going back and forth stacks duplicate
-        // subscribers. The last-centered check makes repeat calls for the same object return
-        // early.
-        m_chapterGridTF.GetComponent<UICenterOnChild>().onCenter += (GameObject centeredObject) =>
+        // This handler replaces the one of the previous rebuild. The last-centered check makes
+        // repeat calls for the same object return early.
+        m_chapterGridTF.GetComponent<UICenterOnChild>().onCenter = (GameObject centeredObject) =>
         {
             // 같은 객체가 들어오는거면 그냥 리턴
             if (m_lastCenteredChapterObj == centeredObject)
@@ -548,7 +552,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
         ActiveStageSideArrowButtons();
 
         m_stageGridTF.GetComponent<UICenterOnChild>().BlockStartReposition();
-        m_stageGridTF.GetComponent<UICenterOnChild>().onCenter += (GameObject centeredObject) =>
+        m_stageGridTF.GetComponent<UICenterOnChild>().onCenter = (GameObject centeredObject) =>
         {
             if (Int32.TryParse(centeredObject.name, out SelectSceneInfo.CurrentStagePageIndex) == true)
             {

@@ -40,6 +40,7 @@ public class JobTests
             Assert.Equal("0/10000", Play.Text("ClearCount/Label_Value"));
             Assert.Equal("4th", Play.Text("Rank/Label_Value"));
             Assert.Equal("Tester", Play.Text("Label_Nickname"));
+            Assert.Single(Play.Logs, "[Check_Social] LoadText Complete");
             Assert.Empty(Play.Errors);
         });
     }
@@ -50,8 +51,8 @@ public class JobTests
     {
         Isolated.Run(() =>
         {
-            PlayerPrefs.SetString("OFF_chapter_info", "{\"ChapterInfo\":[{\"ClearCount\":120}"
-                + string.Concat(Enumerable.Repeat(",{\"ClearCount\":-1}", 79)) + "],\"AllClearCount\":120,\"DataVersion\":2}");
+            PlayerPrefs.SetString("OFF_chapter_info", "{\"ChapterInfo\":[{\"Id\":\"1\",\"ClearCount\":120}"
+                + string.Concat(Enumerable.Range(2, 79).Select(id => ",{\"Id\":\"" + id + "\",\"ClearCount\":-1}")) + "],\"AllClearCount\":120,\"DataVersion\":2}");
             Play.Start();
             Play.Do("tap Button_Play", "wait 1");
             Assert.Equal(new[] { "Basic", "Difficult", "Expert", "Challenge" }, Enumerable.Range(0, 4).Select(i => Play.Text("Tabs/Tab(Clone)[" + i + "]/Label")));
@@ -128,6 +129,9 @@ public class JobTests
             Assert.False(Play.Shown("UI_InGame"));
             Play.Do("tap StageGrid/0/StageButton(Clone)[0]", "wait 1");
             Assert.Equal("1 - 1", Play.Text("Label_MapId"));
+            Play.Do("call GameManager GoToStageSelectScene", "wait 2");
+            Assert.True(Play.Shown("StageGrid/0/StageButton(Clone)[0]/Playable"));
+            Assert.Equal(2, Play.Logs.Count(l => l == "SceneInitEnd"));
             Assert.Empty(Play.Errors);
         });
     }
@@ -301,6 +305,21 @@ public class JobTests
             Assert.Equal("3rd", Play.Text("Rank/Label_Value"));
             Assert.Empty(Play.Errors);
         });
+        // The reward mail of last week; its claim fails (the server is gone): the list comes back.
+        Isolated.Run(() =>
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER", "local");
+            PlayerPrefs.SetString("OFF_nick", "Tester");
+            GameServerStandIn.PutMail("$@#__Rank~Mail__!%&", "srv:100,");
+            Play.Start();
+            Play.Do("wait 1", "tap Button_Ranking", "wait 1");
+            Assert.Equal("100", Play.Text("RewardPanel/Label_RewardValue"));
+            Environment.SetEnvironmentVariable("GAME_SERVER", null);
+            Play.Do("tap Button_GetReward", "wait 1");
+            Assert.False(Play.Shown("RankingPanel/Loading"));
+            Assert.True(Play.Shown("RankingPanel/RankingList"));
+            Assert.Empty(Play.Errors);
+        });
     }
 
     // Job 11: back key and pause.
@@ -323,6 +342,8 @@ public class JobTests
             Assert.True(Play.Shown("UI_InGame/Popups/PopupGotoMain"));
             Play.Do("tap Button_Yes", "wait 2", "tap Button_Play", "wait 1", "back", "wait 1");
             Assert.True(Play.Shown("UI_Main/Button_Play"));
+            Play.Do("pause", "resume");
+            Assert.DoesNotContain(Play.Logs, l => l.StartsWith("Coroutine couldn't be started"));
 
             Play.Do("back");
             Assert.Equal("게임 종료", Play.Text("PopupExit/Title"));

@@ -8,11 +8,12 @@ using UnityEngine;
 public static class Play
 {
     public static readonly List<string> Errors = new List<string>();
+    public static readonly List<string> Logs = new List<string>();
 
-    // The scene as the program starts it, with a second of frames; script exceptions are kept.
+    // The scene as the program starts it, with a second of frames; script exceptions and all logs are kept.
     public static void Start()
     {
-        Application.logMessageReceived += (text, trace, type) => { if (type == LogType.Exception) Errors.Add(text); };
+        Application.logMessageReceived += (text, trace, type) => { Logs.Add(text); if (type == LogType.Exception) Errors.Add(text); };
         Scene.Build();
         Program.Frames(30);
     }

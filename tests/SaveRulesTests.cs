@@ -4,7 +4,7 @@ using Xunit;
 
 public class SaveRulesTests
 {
-    // The current chapter_info restores the clear counts by position, locked ones too, and the total as their sum.
+    // The current chapter_info restores the clear counts by Id, locked ones too, and the total as their sum; a chapter it does not hold keeps its own count.
     [Fact]
     public void PlayerInfoRestoresTheCurrentFormat()
     {
@@ -30,6 +30,12 @@ public class SaveRulesTests
             Assert.Equal(-1, PlayerInfo.GetClearCount(5));
             Assert.Equal(7, PlayerInfo.GetClearCount(21));
             Assert.Equal(37, PlayerInfo.AllClearCount);
+
+            PlayerInfo.Parse(JSONNode.Parse("{\"ChapterInfo\":[{\"Id\":\"21\",\"ClearCount\":9},{\"Id\":\"1\",\"ClearCount\":31}],\"AllClearCount\":40,\"DataVersion\":2}"));
+            Assert.Equal(31, PlayerInfo.GetClearCount(1));
+            Assert.Equal(9, PlayerInfo.GetClearCount(21));
+            Assert.Equal(-1, PlayerInfo.GetClearCount(4));
+            Assert.Equal(40, PlayerInfo.AllClearCount);
         });
     }
 

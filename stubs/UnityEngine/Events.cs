@@ -14,6 +14,11 @@ namespace UnityEngine.Events
             m_listeners.Add(call);
         }
 
+        public void RemoveListener(UnityAction call)
+        {
+            m_listeners.Remove(call);
+        }
+
         public void RemoveAllListeners()
         {
             m_listeners.Clear();
