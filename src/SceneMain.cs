@@ -428,7 +428,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		MakeBackGroundColorLoop(m_backgroundObj);
 		if (m_rank != STD.I.PLAYING_RANK)
 		{
-			m_rank_now.text = (m_rank = STD.I.PLAYING_RANK) + (m_rank % 100 / 10 == 1 ? "th" : m_rank % 10 == 1 ? "st" : m_rank % 10 == 2 ? "nd" : m_rank % 10 == 3 ? "rd" : "th");
+			m_rank_now.text = RankOrdinal(m_rank = STD.I.PLAYING_RANK);
 		}
 		if (m_PopupParent.transform.childCount != 0)
 		{
@@ -1426,6 +1426,26 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		}, false));
 	}
 
+	// The rank with its ordinal suffix: 1st, 2nd, 3rd, 4th, 11th, 12th, 13th, 21st, ...
+	private static string RankOrdinal(int num)
+	{
+		if (num % 100 / 10 == 1)
+		{
+			return num + "th";
+		}
+		switch (num % 10)
+		{
+		case 1:
+			return num + "st";
+		case 2:
+			return num + "nd";
+		case 3:
+			return num + "rd";
+		default:
+			return num + "th";
+		}
+	}
+
 	private IEnumerator RankCounterSet()
 	{
 		if (!Net_ST.I.IsConnect())
@@ -1469,7 +1489,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 					m_rank_now.text = "3rd";
 					break;
 				default:
-					m_rank_now.text = num + (num % 100 / 10 == 1 ? "th" : num % 10 == 1 ? "st" : num % 10 == 2 ? "nd" : num % 10 == 3 ? "rd" : "th");
+					m_rank_now.text = RankOrdinal(num);
 					break;
 				}
 			}
